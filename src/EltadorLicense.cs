@@ -36,6 +36,8 @@ internal sealed class EltadorLicense : IEltadorLicense
         private set => _allLicenses = value;
     }
 
+    public bool IsInitialized => _selectedLicense != null;
+
     public EltadorLicense(LicenseKeyStorageWrapper licenseKeyStorageWrapper, LicenseClientWrapper licenseClientWrapper, LicenseInformationProvider licenseInformationProvider)
     {
         _licenseKeyStorageWrapper = licenseKeyStorageWrapper;

@@ -4,7 +4,7 @@ using System.Reflection;
 
 namespace Eltador.License;
 
-public class FingerprintProviderModule : Module
+public class FingerprintProviderModule : Autofac.Module
 {
     protected override void Load(ContainerBuilder builder)
     {

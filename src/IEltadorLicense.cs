@@ -10,5 +10,6 @@ public interface IEltadorLicense
 {
     LicenseInfo SelectedLicense { get; }
     IReadOnlyList<LicenseInfo> AllLicenses { get; }
+    bool IsInitialized { get; }
     Task EnsureInitializedAsync();
 }

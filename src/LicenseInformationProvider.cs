@@ -3,7 +3,7 @@ using Eltador.License.Utils;
 
 namespace Eltador.License;
 
-internal class LicenseInformationProvider
+internal class LicenseInformationProvider : ILicenseInformationProvider
 {
     private static readonly string TrialLicenseKey = string.Empty;
     private readonly LicenseClientWrapper _licenseClientWrapper;
@@ -86,6 +86,12 @@ internal class LicenseInformationProvider
         var status = _clientLicenseCrypto.ParseAndValidateLicenseKey<GracePeriodKeyData>(token, fingerprint, out var gracePeriodKeyData);
 
         return status == LicenseError.Ok ? gracePeriodKeyData : null;
+    }
+
+    public bool TryGetGracePeriodKeyData(out GracePeriodKeyData gracePeriodKeyData)
+    {
+        gracePeriodKeyData = GetGracePeriodKeyData()!;
+        return gracePeriodKeyData != null;
     }
 
     public void RemoveGracePeriodKeyData()

@@ -22,7 +22,7 @@ internal class LicenseKeyStorageWrapper : ILicenseKeyStorageWrapper
         _cryptoLicenseKeyConverter = cryptoLicenseKeyConverter;
     }
 
-    public async Task<(string licenseKey, LicenseKeyStorageLocation keyLocation, bool needsActivation)> GetLicenseKeyAsync()
+    public async Task<(string LicenseKey, LicenseKeyStorageLocation LicenseFrom, bool IsAutoInstalled)> GetLicenseKeyAsync()
     {
         // keys always holds at least one entry, because every path returns a non-empty array.
         var (keys, location, needsActivation) = await GetActiveLicenseKeysAsync().ConfigureAwait(false);
@@ -41,7 +41,7 @@ internal class LicenseKeyStorageWrapper : ILicenseKeyStorageWrapper
         _licenseKeyStorage.SaveUserLicense(licenseKey);
     }
 
-    public async Task<IReadOnlyList<(string licenseKey, LicenseKeyStorageLocation keyLocation)>> GetAllLicenseKeysAsync()
+    public async Task<IReadOnlyList<(string LicenseKey, LicenseKeyStorageLocation Location)>> GetAllLicenseKeysAsync()
     {
         var rawKeys = new List<(string?, LicenseKeyStorageLocation)>();
 
@@ -66,7 +66,7 @@ internal class LicenseKeyStorageWrapper : ILicenseKeyStorageWrapper
         return await ConvertKeysAsync(rawKeys).ConfigureAwait(false);
     }
 
-    public async Task<(IReadOnlyList<string> licenseKeys, LicenseKeyStorageLocation keyLocation, bool needsActivation)> GetActiveLicenseKeysAsync()
+    public async Task<(IReadOnlyList<string> LicenseKeys, LicenseKeyStorageLocation LicenseFrom, bool IsAutoInstalled)> GetActiveLicenseKeysAsync()
     {
         var (rawKeys, location) = GetLicenseKeyFromStorage();
         // Only a key taken from the machine hive needs activation.
@@ -89,7 +89,7 @@ internal class LicenseKeyStorageWrapper : ILicenseKeyStorageWrapper
         return (keys!, location, needsActivation);
     }
 
-    public async Task<(string? licenseKey, LicenseKeyStorageLocation licensStorageKeyLocation)[]> GetExtendedLicenseListAsync(IReadOnlyList<LicenseInfo> allLicenses)
+    public async Task<(string? LicenseKey, LicenseKeyStorageLocation LicenseFrom)[]> GetExtendedLicenseListAsync(IReadOnlyList<LicenseInfo> allLicenses)
     {
         var extendedLicenseList = new List<(string? licenseKey, LicenseKeyStorageLocation licensStorageKeyLocation)>();
 

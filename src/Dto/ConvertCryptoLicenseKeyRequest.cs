@@ -1,0 +1,6 @@
+namespace Eltador.License.Dto;
+
+public class ConvertCryptoLicenseKeyRequest
+{
+    public string LicenseKey { get; set; } = string.Empty;
+}

@@ -1,0 +1,6 @@
+namespace Eltador.Time;
+
+public interface IDateTimeProvider
+{
+    DateTime UtcNow { get; }
+}

@@ -1,0 +1,5 @@
+namespace Eltador.License.Utils;
+
+internal class ClientHttpCrypto : IClientHttpCrypto
+{
+}
