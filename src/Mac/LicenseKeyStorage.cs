@@ -56,6 +56,7 @@ internal class LicenseKeyStorage(IFileSystemProvider fileSystemProvider, ILicens
 
     void IGracePeriodTokenStorage.SaveToken(string token)
     {
+        fileSystemProvider.CreateDirectory(Path.GetDirectoryName(_gracePeriodTokenPath));
         // A null token is also stored as an empty file.
         fileSystemProvider.WriteAllText(_gracePeriodTokenPath, token ?? string.Empty);
     }
