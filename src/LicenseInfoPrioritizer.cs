@@ -9,7 +9,7 @@ internal static class LicenseInfoPrioritizer
 {
     /// <summary>
     /// Order: storage location ascending, then seat holders, error-free, fixed, then most free
-    /// seats; example 10 total with 7 used ranks above 5 with 1.
+    /// seats; example 5 total with 1 used (4 free) ranks above 10 with 7 (3 free).
     /// </summary>
     public static LicenseInfo[] Prioritize(LicenseInfo[] licenses)
     {

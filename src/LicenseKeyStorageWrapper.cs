@@ -102,7 +102,7 @@ internal class LicenseKeyStorageWrapper : ILicenseKeyStorageWrapper
         if (initialLicenses.Any(x => x.licensStorageKeyLocation == LicenseKeyStorageLocation.LocalCurrentUser))
         {
             var localMachineLicenseKey = _licenseKeyStorage.GetMachineDefaultLicense();
-            if (localMachineLicenseKey is not null)
+            if (!string.IsNullOrEmpty(localMachineLicenseKey))
             {
                 var convertedLicense = await ConvertKeyAsync(localMachineLicenseKey).ConfigureAwait(false);
                 if (initialLicenses.All(l => l.licenseKey != convertedLicense))

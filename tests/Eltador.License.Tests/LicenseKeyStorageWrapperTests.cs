@@ -61,7 +61,7 @@ public class LicenseKeyStorageWrapperTests
     }
 
     [Fact]
-    public async Task GetExtendedLicenseListAsync_AddsADifferentMachineKeyOnlyBesideAUserKey()
+    public async Task GetExtendedLicenseListAsync_AddsADifferentStoredMachineKeyOnlyBesideAUserKey()
     {
         using var host = new TestHost();
         host.Write(host.MachineKeyPath, "machine-key");
@@ -75,6 +75,9 @@ public class LicenseKeyStorageWrapperTests
         Assert.Equal([("user-key", LicenseKeyStorageLocation.LocalCurrentUser), ("machine-key", LicenseKeyStorageLocation.LocalMachine)], besideUserKey);
         Assert.Single(sameKey);
         Assert.Single(withoutUserKey);
+
+        host.Write(host.MachineKeyPath, string.Empty);
+        Assert.Single(await wrapper.GetExtendedLicenseListAsync([User("user-key")]));
     }
 
     /// <summary>
