@@ -91,7 +91,7 @@ internal class LicenseKeyStorageWrapper : ILicenseKeyStorageWrapper
 
     public async Task<(string? LicenseKey, LicenseKeyStorageLocation LicenseFrom)[]> GetExtendedLicenseListAsync(IReadOnlyList<LicenseInfo> allLicenses)
     {
-        var extendedLicenseList = new List<(string? licenseKey, LicenseKeyStorageLocation licensStorageKeyLocation)>();
+        var extendedLicenseList = new List<(string? licenseKey, LicenseKeyStorageLocation licenseKeyStorageLocation)>();
 
         var initialLicenses = await ConvertKeysAsync(allLicenses.Select(x => (x.LicenseKey, x.LicenseKeyStorageLocation)))
             .ConfigureAwait(false);
@@ -99,7 +99,7 @@ internal class LicenseKeyStorageWrapper : ILicenseKeyStorageWrapper
 
         // The machine key is added only when some user key exists, and only if it differs from
         // every converted key already listed.
-        if (initialLicenses.Any(x => x.licensStorageKeyLocation == LicenseKeyStorageLocation.LocalCurrentUser))
+        if (initialLicenses.Any(x => x.licenseKeyStorageLocation == LicenseKeyStorageLocation.LocalCurrentUser))
         {
             var localMachineLicenseKey = _licenseKeyStorage.GetMachineDefaultLicense();
             if (!string.IsNullOrEmpty(localMachineLicenseKey))
@@ -115,7 +115,7 @@ internal class LicenseKeyStorageWrapper : ILicenseKeyStorageWrapper
         return extendedLicenseList.ToArray();
     }
 
-    private async Task<(string? licenseKey, LicenseKeyStorageLocation licensStorageKeyLocation)[]> ConvertKeysAsync(
+    private async Task<(string? licenseKey, LicenseKeyStorageLocation licenseKeyStorageLocation)[]> ConvertKeysAsync(
         IEnumerable<(string?, LicenseKeyStorageLocation)> licenseKeys)
     {
         return await Task.WhenAll(licenseKeys.Select(async key =>
@@ -217,7 +217,7 @@ internal class LicenseKeyStorageWrapper : ILicenseKeyStorageWrapper
     /// <summary>
     /// The trial response: one empty key, no location, and no activation needed.
     /// </summary>
-    private static (IReadOnlyList<string>, LicenseKeyStorageLocation, bool login) GetDefaultKeyResponse()
+    private static (IReadOnlyList<string>, LicenseKeyStorageLocation, bool needsActivation) GetDefaultKeyResponse()
     {
         return (new[] { DefaultLicenseKey }, LicenseKeyStorageLocation.None, false);
     }
