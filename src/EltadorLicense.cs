@@ -126,10 +126,7 @@ internal sealed class EltadorLicense : IEltadorLicense
                 return license;
             }
 
-            // Same reference as license, so the status set here is visible through both names and
-            // in the caller's array.
-            LicenseInfo licenseInfo = license;
-            licenseInfo.LicenseStatus = await _licenseClientWrapper.ActivateFixedLicenseAsync(license.LicenseKey).ConfigureAwait(false);
+            license.LicenseStatus = await _licenseClientWrapper.ActivateFixedLicenseAsync(license.LicenseKey).ConfigureAwait(false);
 
             if (license.LicenseStatus.Error == LicenseError.None)
             {
