@@ -10,14 +10,14 @@ using Eltador.License.Dto;
 /// </summary>
 internal class LicenseClientWrapper
 {
-    private readonly global::Eltador.ILogger _logger;
+    private readonly ILogger _logger;
     private readonly ILicenseClient _licenseClient;
     private readonly IFingerprintProvider _fingerprintProvider;
     private readonly LicenseClientMetadata _clientMetadata;
     private readonly LicenseDateTimeProvider _licenseDateTimeProvider;
     private readonly IGracePeriodTokenStorage _gracePeriodTokenStorage;
 
-    public LicenseClientWrapper(global::Eltador.ILogger logger, ILicenseClient licenseClient, IFingerprintProvider fingerprintProvider, ISystemInfoProvider systemInfoProvider, IVersionProvider versionProvider, LicenseDateTimeProvider licenseDateTimeProvider, IGracePeriodTokenStorage gracePeriodTokenStorage)
+    public LicenseClientWrapper(ILogger logger, ILicenseClient licenseClient, IFingerprintProvider fingerprintProvider, ISystemInfoProvider systemInfoProvider, IVersionProvider versionProvider, LicenseDateTimeProvider licenseDateTimeProvider, IGracePeriodTokenStorage gracePeriodTokenStorage)
     {
         _logger = logger;
         _licenseClient = licenseClient;

@@ -68,7 +68,7 @@ internal sealed class LicenseSessionManager : IAsyncDisposable
         if (_sessionKey != null)
         {
             var licenseStatus = await EndSessionAsync().ConfigureAwait(false);
-            if (licenseStatus.Error != Dto.LicenseError.None)
+            if (licenseStatus.Error != LicenseError.None)
             {
                 _logger.LogWarning($"License session was not ended correctly with an error: {licenseStatus.Error}");
             }
@@ -141,7 +141,7 @@ internal sealed class LicenseSessionManager : IAsyncDisposable
 
 
         // Having no active session counts as a successful end.
-        return LicenseInformationHelper.GetLicenseStatus(Dto.LicenseError.None);
+        return LicenseInformationHelper.GetLicenseStatus(LicenseError.None);
     }
 
     private void Timer_OnTick(object? state)
@@ -171,7 +171,7 @@ internal sealed class LicenseSessionManager : IAsyncDisposable
         }
 
         // PollRequired overrides the server expiry and pings every 5 minutes without jitter.
-        if (sessionInformation.LicenseStatus.Error == Dto.LicenseError.PollRequired)
+        if (sessionInformation.LicenseStatus.Error == LicenseError.PollRequired)
         {
             ChangeTimerInterval(DefaultPingInterval, false);
             return;
@@ -209,7 +209,7 @@ internal sealed class LicenseSessionManager : IAsyncDisposable
         var error = _clientLicenseCrypto.ParseAndValidateLicenseKey<OfflineKeyData>(LicenseKey!, fingerprint, out var offlineKeyData);
 
         // An invalid offline key yields MaxValue, so the ping interval is capped at one day.
-        var sessionValidUntil = error == Dto.LicenseError.None ? offlineKeyData.Expires : DateTime.MaxValue;
+        var sessionValidUntil = error == LicenseError.None ? offlineKeyData.Expires : DateTime.MaxValue;
 
         return (LicenseInformationHelper.GetLicenseStatus(error), sessionValidUntil);
     }
